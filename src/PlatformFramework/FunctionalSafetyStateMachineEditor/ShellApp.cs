@@ -266,7 +266,7 @@ namespace NationalInstruments.PlatformFramework.FunctionalSafetyStateMachineEdit
             "{4A429415-25E9-41A6-924F-73E466900731}", // SoftNIRTComponent
             "{BD6A09BF-0697-47DF-B271-2EF996783BA9}", // StandardPropertyPage
             "{BF10B245-60F3-42B8-AF13-B3B456569923}", // State Machine Form Builder
-            "{67D9FC2A-7BC0-4E87- 9156 -CFB0B5291986}", // State Machine View
+            "{67D9FC2A-7BC0-4E87-9156-CFB0B5291986}", // State Machine View
             "{333BFD57-012D-4C42-8BFF-58B4F6ABD0E3}", // StateMachinePage
             "{BB312989-107B-4CAD-8279-FB1AC7E5D335}", // StringTableDocument
             "{EDD50EA1-567B-417F-A3D0-E58567F8C15F}", // ToolChainRoot
