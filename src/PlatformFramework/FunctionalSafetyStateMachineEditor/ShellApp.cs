@@ -502,8 +502,7 @@ namespace NationalInstruments.PlatformFramework.FunctionalSafetyStateMachineEdit
                 // Resolves to the user's Documents folder plus "LabVIEW Projects\Functional Safety
                 // Programs".
                 var userPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                var specifiedPath = LongPath.Combine(userPath, @"LabVIEW Projects\Functional Safety Programs");
-                return specifiedPath;
+                return LongPath.Combine(userPath, @"LabVIEW Projects\Functional Safety Programs");
             }
         }
 
