@@ -1,7 +1,7 @@
 using NationalInstruments.Composition;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor;
 using NationalInstruments.FunctionalSafetyEditor.Resources;
 using NationalInstruments.Shell;
+using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.PlatformFramework.FunctionalSafetyStateMachineEditor
 {
@@ -20,7 +20,7 @@ namespace NationalInstruments.PlatformFramework.FunctionalSafetyStateMachineEdit
             DocumentEditSite site)
         {
             IDocumentManager documentManager = compositionHost.GetSharedExportedValue<IDocumentManager>();
-            FiniteStateMachineDocument document = (FiniteStateMachineDocument)site.ActiveDocument;
+            Document document = site.ActiveDocument;
 
             Microsoft.Win32.SaveFileDialog saveDialog = new Microsoft.Win32.SaveFileDialog();
             // Fills both "{0}" slots of the filter with ".fsp", as the open dialog does.
